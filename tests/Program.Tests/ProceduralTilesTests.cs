@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Tilemaps;
 using Xunit;
@@ -114,19 +115,38 @@ public class ProceduralTilesTests
     }
 
     [Fact]
-    public void SetTile_picks_the_family_by_id()
+    public void SetTile_darkens_the_light_around_a_block_in_open_air_and_picks_the_family_by_id()
     {
         ProceduralTiles t = Example.CreateScene();
-        t.CreateTilemap();
-        int block = t.materialTilesArray.Length, grass = block + t.blocksTilesArray.Length, tree = grass + t.grassTile.Length;
-        int[] ids = { 1, block + 1, grass, tree };
-        for (int i = 0; i < ids.Length; i++)
+        int x = 0, y = 0;
+        while (x == 0)
         {
-            t.SetTile(ids[i], Example.CellPosition(10 + i, 10));
-            Assert.Equal(ids[i], t.TileMapArray[10 + i, 10]);
-            Assert.Same(TileOf(t, ids[i]), t.mainTileMap.GetTile(new Vector3Int(10 + i, 10)));
+            t.CreateTilemap();
+            for (int cy = 5; cy < t.height - 5 && x == 0; cy++)
+                for (int cx = 5; cx < t.width - 5 && x == 0; cx++)
+                    if (Enumerable.Range(cx - 4, 9).All(i => t.TileMapArray[i, cy] == 0))
+                        (x, y) = (cx, cy);
         }
-        Assert.Same(t.blocksTilesArray[1], t.mainTileMap.GetTile(new Vector3Int(11, 10)));
+        int block = t.materialTilesArray.Length, grass = block + t.blocksTilesArray.Length, tree = grass + t.grassTile.Length;
+        t.SetTile(block, Example.CellPosition(x, y));
+        for (int n = 1; n < 5; n++)
+        {
+            Assert.Equal((5 - n, 5 - n), (t.LightValues[x - n, y], t.LightValues[x + n, y]));
+            Assert.Equal(t.DegradeeColors[5 - n], LightTexture(t).GetPixel(x + n, y));
+        }
+
+        int top = t.height - 1;
+        while (t.TileMapArray[50, top] == 0)
+            top--;
+        int[,] light = (int[,])t.LightValues.Clone();
+        foreach (int id in new[] { 1, block + 1, grass, tree })
+        {
+            t.SetTile(id, Example.CellPosition(50, top));
+            Assert.Equal(id, t.TileMapArray[50, top]);
+            Assert.Same(TileOf(t, id), t.mainTileMap.GetTile(new Vector3Int(50, top)));
+        }
+        Assert.Same(t.blocksTilesArray[1], TileOf(t, block + 1));
+        Assert.Equal(light, t.LightValues);
     }
 
     [Fact]

@@ -785,6 +785,7 @@ public class ProceduralTiles : MonoBehaviour
     {
         Vector2Int pos = Vector2Int.FloorToInt(mousePos / .2962963f);
         tileMapArray[pos.x, pos.y] = tile;
+        Texture2D tempLightMapTexture = UpdateLightMapToSet(pos);
         if (tile >= materialTilesArray.Length + blocksTilesArray.Length + grassTile.Length)
         {
             mainTileMap.SetTile(new Vector3Int(pos.x, pos.y), treeTile[tile - (materialTilesArray.Length + blocksTilesArray.Length + grassTile.Length)]);
@@ -801,7 +802,6 @@ public class ProceduralTiles : MonoBehaviour
         {
             mainTileMap.SetTile(new Vector3Int(pos.x, pos.y), materialTilesArray[tile]);
         }
-        Texture2D tempLightMapTexture = UpdateLightMapToSet(pos);
         tempLightMapTexture.Apply();
 
         foreach (var e in lightShaderMaterials)
