@@ -150,16 +150,19 @@ public class ProceduralTilesTests
     }
 
     [Fact]
-    public void LoadTilemap_brings_back_the_saved_world()
+    public void LoadTilemap_brings_back_the_saved_world_and_player()
     {
         ProceduralTiles t = Example.CreateScene();
         t.CreateTilemap();
+        Example.Player(t).transform.position = new Vector3(3, 9);
         t.SaveMap();
+        Example.Player(t).transform.position = new Vector3(0, 0);
         int[,] main = t.TileMapArray, back = t.BackgroundTileMapArray, light = t.LightValues;
         t.CreateTilemap();
         t.width = t.height = 1;
         t.LoadTilemap();
         Assert.Equal((100, 40), (t.width, t.height));
+        Assert.Equal(new Vector3(3, 9), Example.Player(t).transform.position);
         Assert.Equal(main, t.TileMapArray);
         Assert.Equal(back, t.BackgroundTileMapArray);
         Assert.Equal(light, t.LightValues);

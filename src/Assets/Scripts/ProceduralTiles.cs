@@ -765,6 +765,7 @@ public class ProceduralTiles : MonoBehaviour
 
     public void SaveMap()
     {
+        PlayerPos = player.transform.position;
         SaveSystem.SaveMap(this);
     }
     public void DeleteTile(Vector2 mousePos)
