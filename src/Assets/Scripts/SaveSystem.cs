@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static class SaveSystem
 {
-    private static string Path => System.IO.Path.Combine(Application.persistentDataPath, "world.json");
+    private static string SavePath => Path.Combine(Application.persistentDataPath, "world.json");
 
     /// <summary>
     /// Ecrit le monde de la tuilemap dans un fichier
@@ -22,7 +22,7 @@ public static class SaveSystem
             PlayerPosX = map.PlayerPos.x,
             PlayerPosY = map.PlayerPos.y
         };
-        File.WriteAllText(Path, JsonConvert.SerializeObject(world));
+        File.WriteAllText(SavePath, JsonConvert.SerializeObject(world));
     }
 
     /// <summary>
@@ -31,6 +31,6 @@ public static class SaveSystem
     /// <returns> les donnees du monde </returns>
     public static WorldMapData LoadMap()
     {
-        return JsonConvert.DeserializeObject<WorldMapData>(File.ReadAllText(Path));
+        return JsonConvert.DeserializeObject<WorldMapData>(File.ReadAllText(SavePath));
     }
 }
