@@ -1,7 +1,5 @@
-// Stand-in for Unity's packages Unity.VisualScripting and Unity.Mathematics: Unity is the host
+// Stand-in for Unity's package Unity.Mathematics: Unity is the host
 // and is not rebuilt. Only what ProceduralTiles.cs calls, written from its callers.
-namespace Unity.VisualScripting { }
-
 namespace Unity.Mathematics
 {
     public static class math

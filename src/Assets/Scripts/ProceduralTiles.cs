@@ -1,4 +1,3 @@
-using Unity.VisualScripting;
 using System.Collections.Generic;
 using Unity.Mathematics;
 using UnityEngine;
