@@ -39,7 +39,6 @@ public class ProceduralTiles : MonoBehaviour
     public int[,] TileMapArray { get => tileMapArray; set => tileMapArray = value; }
     public int[,] BackgroundTileMapArray { get => backgroundTileMapArray; set => backgroundTileMapArray = value; }
     public int[,] LightValues { get => lightValues; set => lightValues = value; }
-    private bool temp1=true,temp2=true,temp3=true,temp4=true,temp5=true;
 
     public static float heightSpawn;
     private Texture2D lightMapTexture;
