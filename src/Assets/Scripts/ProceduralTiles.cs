@@ -626,7 +626,7 @@ public class ProceduralTiles : MonoBehaviour
         return tileMapArray;
     }
 
-    bool[] SetTree1InArray()
+    bool[] SetTreesInArray()
     {
         bool[] arbres = new bool[width];
         for (int x = 0; x < width; x++)
@@ -652,9 +652,9 @@ public class ProceduralTiles : MonoBehaviour
         DeleteTilemap();
 
         seed = GenerateSeed();
-        int[] FractalNoise = this.FractalNoise(width, seed);
-        tileMapArray = SetTileMapOnArray(FractalNoise);
-        backgroundTileMapArray = SetTileMapOnArray(FractalNoise);
+        int[] fractalNoiseHeight = FractalNoise(width, seed);
+        tileMapArray = SetTileMapOnArray(fractalNoiseHeight);
+        backgroundTileMapArray = SetTileMapOnArray(fractalNoiseHeight);
         tileMapArray = SetStoneInTilemap(tileMapArray);
         backgroundTileMapArray = SetStoneInTilemap(backgroundTileMapArray);
         tileMapArray = MakeCavesOnArray(tileMapArray);
@@ -662,7 +662,7 @@ public class ProceduralTiles : MonoBehaviour
         LightValues = GetLightValuesFrom(lightMapArray);
         Texture2D tempLightMapTexture = LoadATexture2DWith(LightValues);
         tempLightMapTexture.Apply();
-        bool[] arbres = SetTree1InArray();
+        bool[] arbres = SetTreesInArray();
 
         foreach(var e in lightShaderMaterials)
         {
@@ -686,22 +686,22 @@ public class ProceduralTiles : MonoBehaviour
 
                 }
             }
-            if (x > 2 && x < width - 1 && tileMapArray[x + 1, FractalNoise[x]] != 0 && tileMapArray[x - 1, FractalNoise[x]] != 0 && x > 3 && x < width - 2)
+            if (x > 2 && x < width - 1 && tileMapArray[x + 1, fractalNoiseHeight[x]] != 0 && tileMapArray[x - 1, fractalNoiseHeight[x]] != 0 && x > 3 && x < width - 2)
             {
-                if ( tileMapArray[x + 2, FractalNoise[x]] != 0 && tileMapArray[x - 2, FractalNoise[x]] != 0)
+                if ( tileMapArray[x + 2, fractalNoiseHeight[x]] != 0 && tileMapArray[x - 2, fractalNoiseHeight[x]] != 0)
                 {
                     if (arbres[x])
                     {
                         int pos = Random.Range(0, treeTile.Length - 1);
-                        mainTileMap.SetTile(new Vector3Int(x, FractalNoise[x] + 1), treeTile[pos]);
-                        tileMapArray[x, FractalNoise[x]+1] = pos + materialTilesArray.Length + blocksTilesArray.Length+grassTile.Length;
+                        mainTileMap.SetTile(new Vector3Int(x, fractalNoiseHeight[x] + 1), treeTile[pos]);
+                        tileMapArray[x, fractalNoiseHeight[x]+1] = pos + materialTilesArray.Length + blocksTilesArray.Length+grassTile.Length;
                     }
                 }
                 else
                 {
-                    int var = Random.Range(0, grassTile.Length - 1);
-                    mainTileMap.SetTile(new Vector3Int(x, FractalNoise[x] + 1), grassTile[var]);
-                    tileMapArray[x, FractalNoise[x] + 1] = var + materialTilesArray.Length + blocksTilesArray.Length;
+                    int pos = Random.Range(0, grassTile.Length - 1);
+                    mainTileMap.SetTile(new Vector3Int(x, fractalNoiseHeight[x] + 1), grassTile[pos]);
+                    tileMapArray[x, fractalNoiseHeight[x] + 1] = pos + materialTilesArray.Length + blocksTilesArray.Length;
                 }
             }
         }
