@@ -269,20 +269,18 @@ public class ProceduralTiles : MonoBehaviour
     /// <returns></returns>
     Texture2D LoadATexture2DWith(int[,] LightValues)
     {
-        Texture2D tempLightMapTexture = new Texture2D(width, height);
-        tempLightMapTexture.filterMode = FilterMode.Point;
+        lightMapTexture = new Texture2D(width, height);
+        lightMapTexture.filterMode = FilterMode.Point;
         for (int x = 0; x < width; x++)
         {
             for (int y = 0; y < height; y++)
             {
-                tempLightMapTexture.SetPixel(x, y, DegradeeColors[LightValues[x, y]]);
+                lightMapTexture.SetPixel(x, y, DegradeeColors[LightValues[x, y]]);
             }
 
         }
-        lightMapTexture = tempLightMapTexture;
         lightMapTexture.Apply();
-        tempLightMapTexture.Apply();
-        return tempLightMapTexture;
+        return lightMapTexture;
     }
 
     /// <summary>
