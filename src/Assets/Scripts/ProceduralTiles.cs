@@ -659,7 +659,6 @@ public class ProceduralTiles : MonoBehaviour
         bool[,] lightMapArray = SetLightMapOnArray(tileMapArray);
         LightValues = GetLightValuesFrom(lightMapArray);
         Texture2D tempLightMapTexture = LoadATexture2DWith(LightValues);
-        tempLightMapTexture.Apply();
         bool[] arbres = SetTreesInArray();
 
         foreach(var e in lightShaderMaterials)
@@ -717,7 +716,6 @@ public class ProceduralTiles : MonoBehaviour
         player.transform.position = new Vector3(world.PlayerPosX,world.PlayerPosY);
         backgroundTileMapArray = world.BackgroundTileMapArray;
         Texture2D tempLightMapTexture = LoadATexture2DWith(LightValues);
-        tempLightMapTexture.Apply();
 
 
         foreach (var e in lightShaderMaterials)
